@@ -23,7 +23,7 @@ namespace OdinsFavor
             PlayerProfile profile = Game.instance?.GetPlayerProfile();
             string name = InternalName();
             return profile != null && name != null &&
-                   profile.m_playerStats[0].m_enemyStats[0].TryGetValue(name, out float killed) &&
+                   profile.m_playerStats.m_enemyStats.TryGetValue(name, out float killed) &&
                    killed >= _count;
         }
 
