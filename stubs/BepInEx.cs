@@ -64,8 +64,8 @@ namespace BepInEx.Configuration
     {
         private readonly string _path;
         private readonly Dictionary<(string Section, string Key), string> _values = new Dictionary<(string, string), string>();
-        private readonly Dictionary<(string Section, string Key), string> _descriptions = new Dictionary<(string, string), string>();
-        private readonly Dictionary<(string Section, string Key), object> _entries = new Dictionary<(string, string), object>();
+        private readonly Dictionary<(string Section, string Key), (object Entry, string Description)> _bound =
+            new Dictionary<(string, string), (object, string)>();
 
         public ConfigFile(string path)
         {
@@ -83,15 +83,14 @@ namespace BepInEx.Configuration
 
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
         {
-            if (_entries.TryGetValue((section, key), out object bound)) return (ConfigEntry<T>)bound;
+            if (_bound.TryGetValue((section, key), out (object Entry, string Description) bound)) return (ConfigEntry<T>)bound.Entry;
 
             T value = _values.TryGetValue((section, key), out string text)
                 ? (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture)
                 : defaultValue;
             ConfigEntry<T> entry = new ConfigEntry<T>(value);
-            _entries[(section, key)] = entry;
+            _bound[(section, key)] = (entry, description);
             _values[(section, key)] = Convert.ToString(value, CultureInfo.InvariantCulture);
-            _descriptions[(section, key)] = description;
             Save();
             return entry;
         }
@@ -106,8 +105,8 @@ namespace BepInEx.Configuration
                 foreach (KeyValuePair<(string Section, string Key), string> value in section)
                 {
                     writer.WriteLine();
-                    if (_descriptions.TryGetValue(value.Key, out string description))
-                        foreach (string line in description.Split('\n')) writer.WriteLine("## " + line);
+                    if (_bound.TryGetValue(value.Key, out (object Entry, string Description) bound))
+                        foreach (string line in bound.Description.Split('\n')) writer.WriteLine("## " + line);
                     writer.WriteLine($"{value.Key.Key} = {value.Value}");
                 }
                 writer.WriteLine();

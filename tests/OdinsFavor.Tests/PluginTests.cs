@@ -32,7 +32,7 @@ public class PluginTests
             Chainloader.PluginInfos[plugin.Info.Metadata.GUID] = plugin.Info;
         host.SendMessage("Start");
 
-        Sleeper sleeper = (Sleeper)Chainloader.PluginInfos["pretend.sleeper"].Instance;
+        BaseUnityPlugin sleeper = Chainloader.PluginInfos["pretend.sleeper"].Instance;
         Assert.False(sleeper.enabled);
         Assert.True(Chainloader.PluginInfos["pretend.broken"].Instance.enabled);
         Assert.Contains("Broken can't be used: Unknown boss \"odin\"", console.ToString());
