@@ -1,6 +1,7 @@
 // Plays the host's part, and no more: a stand-in world, BepInEx loading Odin's Favor and two pretend mods, then one
 // frame for each line read from standard input, after the line has changed the world.
 using System;
+using System.Collections.Generic;
 using BepInEx;
 using BepInEx.Bootstrap;
 using OdinsFavor;
@@ -35,8 +36,8 @@ while ((line = Console.ReadLine()) != null)
             case "biome": Player.m_localPlayer.AddKnownBiome(Enum.Parse<Heightmap.Biome>(words[1], true)); break;
             case "kill":
                 ZNetScene.instance.GetPrefab(words[1]).TryGetComponent(out Character creature);
-                Game.instance.GetPlayerProfile().m_playerStats.m_enemyStats.TryGetValue(creature.m_name, out float killed);
-                Game.instance.GetPlayerProfile().m_playerStats.m_enemyStats[creature.m_name] = killed + int.Parse(words[2]);
+                Dictionary<string, float> kills = Game.instance.GetPlayerProfile().m_playerStats.m_enemyStats;
+                kills[creature.m_name] = kills.GetValueOrDefault(creature.m_name) + int.Parse(words[2]);
                 break;
             default: throw new FormatException();
         }
