@@ -11,8 +11,7 @@ namespace OdinsFavor
         {
             if (ObjectDB.instance == null || ObjectDB.instance.m_items.Count == 0) return null;
             GameObject prefab = ObjectDB.instance.GetItemPrefab(Prefab);
-            ItemDrop item;
-            return prefab != null && prefab.TryGetComponent(out item) ? item.m_itemData.m_shared.m_name : "";
+            return prefab != null && prefab.TryGetComponent(out ItemDrop item) ? item.m_itemData.m_shared.m_name : "";
         }
 
         public override bool IsMet()

@@ -14,8 +14,7 @@ namespace OdinsFavor
         {
             if (ZNetScene.instance == null) return null;
             GameObject prefab = ZNetScene.instance.GetPrefab(Prefab);
-            Character creature;
-            return prefab != null && prefab.TryGetComponent(out creature) ? creature.m_name : "";
+            return prefab != null && prefab.TryGetComponent(out Character creature) ? creature.m_name : "";
         }
 
         public override bool IsMet()
