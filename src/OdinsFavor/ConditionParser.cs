@@ -71,8 +71,8 @@ public static class ConditionParser
     internal static Boss FirstBoss(ICondition condition)
     {
         if (condition is KeyCondition key) return key.Boss;
-        if (condition is AllCondition and_) return and_.Parts.Select(FirstBoss).FirstOrDefault(b => b != null);
-        if (condition is AnyCondition or_) return or_.Parts.Select(FirstBoss).FirstOrDefault(b => b != null);
+        if (condition is AllCondition all) return all.Parts.Select(FirstBoss).FirstOrDefault(b => b != null);
+        if (condition is AnyCondition any) return any.Parts.Select(FirstBoss).FirstOrDefault(b => b != null);
         return null;
     }
 
